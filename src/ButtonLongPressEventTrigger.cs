@@ -29,6 +29,15 @@ public class ButtonLongPressEventTrigger : MonoBehaviour, IPointerDownHandler, I
 
     void Update()
     {
+        if (!isDown) return;
+        // A slide ends the press; a press held LongPressTime fires once and ends.
+        if (Vector3.Distance(Input.mousePosition, _pointerDownPos) > MAX_LEN_SLIDE)
+            isDown = false;
+        else if (Time.time - lastIsDownTime >= LongPressTime)
+        {
+            isDown = false;
+            OnLongPress.Invoke();
+        }
     }
     /// <summary>
     /// 按下

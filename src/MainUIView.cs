@@ -396,7 +396,7 @@ public class MainUIView : BaseUI
 
     private void PlayAds()
     {
-        AdManager.Instance.ShowAd(AdRwardType.AdButton);
+        AdManager.Instance.ShowAd(AdRwardType.AdButton, 0);
     }
 
     private void SetBoots(int boots)

@@ -35,7 +35,7 @@ public class WorldEventHandler : MonoBehaviour {
             return;
         }
 
-        if (Singleton<UIManager>.Instance.CurrentUI != EnumUIType.WorldUI)
+        if (Singleton<UIManager>.Instance.CurrentUI != EnumUIType.MainUI)
             return;
         if (TaskCameraMovement.mcamera != null && TaskCameraMovement.mcamera.isActiveAndEnabled) return;
         
@@ -96,7 +96,7 @@ public class WorldEventHandler : MonoBehaviour {
                         // The ad crate is removed from the map before the ad is shown, so it
                         // cannot be tapped twice.
                         Singleton<GameManger>.Instance.RemoveMapObject(MapObjectType.Ad, adcomp.mapid);
-                        AdManager.Instance.ShowAd(AdRwardType.AdBox, adcomp.mapid);
+                        AdManager.Instance.ShowAd(AdRwardType.AdMoveBox, adcomp.mapid);
                     }
                     else
                     {

@@ -812,27 +812,18 @@ namespace Beltera
 
                             int nogift = data["nogift"].AsInt;
 
-                            int firstgift = data["firstgift"].AsInt;
                             int balls = data["balls"].AsInt;
                             int candy = data["candy"].AsInt;
                             int bait = data["bait"].AsInt;
                             int shoes = data["shoes"].AsInt;
-                            // Only the three counts named in each branch become deltas. The fourth
-                            // value goes to GiftPerHour as read from the reply: shoes when
-                            // firstgift is 1, bait otherwise. Example: 10 balls held and
-                            // "balls":15 received gives a gift of 5 balls.
-                            if (firstgift == 1)    //1 or 2, for the first time, only give balls, candy && bait.
-                            {
-                                balls -= GameManger.Instance.ThePlayer.balls;
-                                candy -= GameManger.Instance.ThePlayer.candy;
-                                bait -= GameManger.Instance.ThePlayer.bait;
-                            }
-                            else
-                            {
-                                balls -= GameManger.Instance.ThePlayer.balls;
-                                candy -= GameManger.Instance.ThePlayer.candy;
-                                shoes -= GameManger.Instance.ThePlayer.shoes;
-                            }
+                            // All four counts become deltas, so GiftPerHour gets the lures given on
+                            // a first gift (balls, candy and bait only) and the boots given
+                            // otherwise. Example: 10 balls held and "balls":15 received gives a
+                            // gift of 5 balls.
+                            balls -= GameManger.Instance.ThePlayer.balls;
+                            candy -= GameManger.Instance.ThePlayer.candy;
+                            bait -= GameManger.Instance.ThePlayer.bait;
+                            shoes -= GameManger.Instance.ThePlayer.shoes;
 
                             // The counts are read from data again here because the locals now hold
                             // deltas. Swapping this block above the subtraction would make every
@@ -1808,7 +1799,7 @@ namespace Beltera
 
         public void RequestRankingList()
         {
-            string url = "https://server.example/top/toplist";
+            string url = ServerBaseUrl + "top/toplist";
             WWWForm form = new WWWForm();
             form.AddField("session", _session);
 

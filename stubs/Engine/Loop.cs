@@ -30,9 +30,12 @@ namespace EngineStub
             {
                 Action a;
                 lock (_queue) { if (_queue.Count == 0) return; a = _queue.Dequeue(); }
-                a();
+                try { a(); } catch (Exception ex) { World.Fail(ex); }
             }
         }
+
+        /// <summary>Drops what is queued (the driver's Boot).</summary>
+        internal static void Clear() { lock (_queue) _queue.Clear(); }
 
         internal static void RunTweens(float dt) { Tweens?.Invoke(dt); }
     }

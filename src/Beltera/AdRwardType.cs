@@ -1,0 +1,11 @@
+namespace Beltera
+{
+    /// <summary>
+    /// What a watched rewarded ad pays: gold for the ad button, picks for a map ad crate.
+    /// </summary>
+    public enum AdRwardType
+    {
+        AdButton,
+        AdMoveBox,
+    }
+}

@@ -1,0 +1,11 @@
+namespace Beltera
+{
+    /// <summary>
+    /// Walking while the boots' boost runs.
+    /// </summary>
+    public enum GameState
+    {
+        Normal,
+        Walking,
+    }
+}

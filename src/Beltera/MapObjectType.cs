@@ -1,0 +1,10 @@
+namespace Beltera
+{
+    public enum MapObjectType
+    {
+        Monster,
+        Npc,
+        Box,
+        Ad,
+    }
+}
