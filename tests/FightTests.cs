@@ -57,9 +57,7 @@ public class FightTests : GameTest
         FightResult result = null;
         GM.UserFightRecive += r => result = r;
         Npc npc = GM.MapNpcs.Values.OrderByDescending(n => n.level).ThenByDescending(n => n.monsters.Count).First();
-        Coordinates c = Coordinates.convertVectorToCoordinates(Find("NPC_" + npc.id).transform.position);
-        Driver.Location(c.latitude, c.longitude);
-        Driver.Wait(1);
+        StandAt(Find("NPC_" + npc.id).transform.position);
         Driver.Tap("NPC_" + npc.id);
         Driver.Wait(0.5f);
         Assert.True(Shown("FightUI/MainPanel"));

@@ -22,10 +22,7 @@ public sealed class ServerFixture : IDisposable
 
     public ServerFixture()
     {
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
+        int port = FreePort();
         // The server builds beside the tests: tests/bin/<config>/net10.0 -> stubs/GameServer/bin/<config>/net10.0.
         string dir = AppContext.BaseDirectory.Replace(Path.Combine("tests", "bin"), Path.Combine("stubs", "GameServer", "bin"));
         _server = Process.Start(new ProcessStartInfo("dotnet", "\"" + Path.Combine(dir, "GameServer.dll") + "\" " + port)
@@ -35,6 +32,16 @@ public sealed class ServerFixture : IDisposable
     }
 
     public void Dispose() { _server.Kill(); }
+
+    /// <summary>A loopback port that nobody listens on.</summary>
+    public static int FreePort()
+    {
+        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        return port;
+    }
 }
 
 [CollectionDefinition("game")]
@@ -84,9 +91,15 @@ public abstract class GameTest
         Vector3 avatar = Find("Avatar").transform.position;
         GameObject target = Enumerable.Range(1, 3000).Select(i => Find(prefix + "_" + i)).Where(g => g != null)
             .OrderBy(g => Vector3.Distance(g.transform.position, avatar)).First();
-        Coordinates c = Coordinates.convertVectorToCoordinates(target.transform.position);
-        Driver.Location(c.latitude, c.longitude);
-        Driver.Wait(1);
+        StandAt(target.transform.position);
         return target.name;
+    }
+
+    /// <summary>Moves the device location (and so the avatar) to a world position, then plays on.</summary>
+    protected static void StandAt(Vector3 pos, float wait = 1)
+    {
+        Coordinates c = Coordinates.convertVectorToCoordinates(pos);
+        Driver.Location(c.latitude, c.longitude);
+        Driver.Wait(wait);
     }
 }

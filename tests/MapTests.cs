@@ -8,13 +8,6 @@ public class MapTests : PlayTest
 {
     public MapTests(ServerFixture server) : base(server) { }
 
-    static void StandAt(Vector3 pos)
-    {
-        Coordinates c = Coordinates.convertVectorToCoordinates(pos);
-        Driver.Location(c.latitude, c.longitude);
-        Driver.Wait(0.5f);
-    }
-
     [Fact]
     public void TilesAroundTheAvatarAreFilledAndTapsReachFiftyMetres()
     {
@@ -33,11 +26,11 @@ public class MapTests : PlayTest
             string name = WalkTo(prefix);
             Vector3 pos = Find(name).transform.position;
             Driver.Wait(2); // the last label is gone
-            StandAt(pos + new Vector3(0, 0, 55));
+            StandAt(pos + new Vector3(0, 0, 55), 0.5f);
             Driver.Tap(name);
             Assert.Equal("Too Far", Label("LabelWarning"));
             Assert.Equal(EnumUIType.MainUI, Current);
-            StandAt(pos + new Vector3(0, 0, 45));
+            StandAt(pos + new Vector3(0, 0, 45), 0.5f);
             Driver.Tap(name);
             Driver.Frames(1);
             Assert.Equal(screen, Current);

@@ -19,9 +19,7 @@ public class PetTests : GameTest
             GameObject go = GM.MapMonsters.Values.Where(m => m.rarity == 1).Select(m => Find("Monster_" + m.id)).Where(g => g != null)
                 .OrderBy(g => Vector3.Distance(g.transform.position, avatar)).FirstOrDefault();
             // Creatures leave after 180 s: two tiles east there are new ones.
-            Coordinates c = Coordinates.convertVectorToCoordinates(go == null ? avatar + new Vector3(400, 0, 0) : go.transform.position);
-            Driver.Location(c.latitude, c.longitude);
-            Driver.Wait(1);
+            StandAt(go == null ? avatar + new Vector3(400, 0, 0) : go.transform.position);
             if (go == null)
                 continue;
             Driver.Tap(go.name);

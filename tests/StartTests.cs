@@ -1,6 +1,4 @@
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using Beltera;
 using EngineStub;
@@ -30,11 +28,7 @@ public abstract class PlayTest : GameTest
     /// <summary>A base URL on a loopback port that nobody listens on.</summary>
     protected static string ClosedUrl()
     {
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        return "http://127.0.0.1:" + port + "/";
+        return "http://127.0.0.1:" + ServerFixture.FreePort() + "/";
     }
 
     protected static int LogCount(string text) { lock (Log.Lines) return Log.Lines.Count(l => l.Contains(text)); }
