@@ -50,7 +50,7 @@ public class PlayerMoveController : MonoBehaviour
         // moves the player.
         if (_usingCompassTrueHeading)
         {
-            _trans.rotation = Quaternion.Euler(0, -_compass.CurrentHeading, 0);
+            _trans.rotation = Quaternion.Euler(0, _compass.CurrentHeading, 0);
         }
         else
         {

@@ -69,6 +69,7 @@ public abstract class GameTest
         SystemInfo.deviceUniqueIdentifier = "test-" + (++_players) + "-" + Guid.NewGuid().ToString("N");
         NetManager.Instance.ServerBaseUrl = server ?? Server.Url;
         Driver.Location(48.8566, 2.3522);
+        UnityEngine.Random.InitState(1);
         Driver.Boot("Loading");
         Driver.Wait(server == null ? 5 : 1);
         if (name != null && server == null)

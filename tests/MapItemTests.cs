@@ -75,7 +75,7 @@ public class MapItemTests : GameTest
         StartGame();
         Transform avatar = Find("Avatar").transform;
         Driver.Heading(90);
-        Assert.Equal(270, avatar.eulerAngles.y, 1);
+        AssertFacesEast(avatar);
 
         Animator anim = Find("Avatar/MalePrefab").GetComponent<Animator>();
         string walking = null;
@@ -86,6 +86,12 @@ public class MapItemTests : GameTest
         Assert.Equal("True,2", walking);
         Assert.True(anim.GetCurrentAnimatorStateInfo(0).IsName("Base Layer.idle"));
         Assert.Equal(1, anim.speed);
-        Assert.Equal(270, avatar.eulerAngles.y, 1);
+        AssertFacesEast(avatar);
+    }
+
+    static void AssertFacesEast(Transform avatar)
+    {
+        Assert.Equal(1, avatar.forward.x, 3);
+        Assert.Equal(0, avatar.forward.z, 3);
     }
 }

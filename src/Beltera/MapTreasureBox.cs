@@ -3,8 +3,9 @@ using System.Collections.Generic;
 namespace Beltera
 {
     /// <summary>
-    /// A treasure box on the map: number cells, each opened with pick_per_box hits and giving its
-    /// prize_* entry; the extra_* prizes come with the last cell.
+    /// A treasure box on the map: number cells, each opened on GoldMineCell.HitsToOpen hits (the
+    /// server's pick_per_box is kept, nothing reads it) and giving its prize_* entry; the extra_*
+    /// prizes come with the last cell.
     /// </summary>
     public class MapTreasureBox
     {

@@ -216,10 +216,10 @@ namespace UnityEngine
         public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
     }
 
-    /// <summary>Seeded: the driver's Boot resets it, so runs repeat exactly.</summary>
+    /// <summary>Seeded afresh at each launch, as Unity does; InitState makes the draws repeat.</summary>
     public static class Random
     {
-        static System.Random _r = new System.Random(1);
+        static System.Random _r = new System.Random();
         public static void InitState(int seed) { _r = new System.Random(seed); }
         /// <summary>Max exclusive.</summary>
         public static int Range(int min, int max) { return max <= min ? min : _r.Next(min, max); }

@@ -337,7 +337,6 @@ namespace EngineStub
             Time.frameCount = 0;
             Time.timeScale = 1;
             Input.Reset();
-            UnityEngine.Random.InitState(1);
         }
     }
 }
