@@ -267,7 +267,7 @@ public class CaughtPetUIView : BaseUI
                 CurrentPet.run_rate /= 2;
                 DoHalfRate = true;
             }
-            if (check <= CurrentPet.run_rate)
+            if (check < CurrentPet.run_rate)
             {
                 _runAway = true;
             }
@@ -388,6 +388,8 @@ public class CaughtPetUIView : BaseUI
     }
     void BallAni_MoveBallToCenter()
     {
+        // The state stays RotateEnd while the ball moves: Update waits for the move to end.
+        _isPlayingBallAnimation = false;
         Transform ballTrans = _ballAnimator.transform.parent;
         ballTrans.localEulerAngles = new Vector3(0f, 180f, 0f);
         ballTrans.DOMove(_ballAniEndPos.position, 0.56f).OnComplete(BallAni_ShakeAndRotate);
@@ -395,6 +397,7 @@ public class CaughtPetUIView : BaseUI
 
     void BallAni_ShakeAndRotate()
     {
+        _isPlayingBallAnimation = true;
         _ballAnimator.SetTrigger("ShakeRotate");
     }
     void PetRun()

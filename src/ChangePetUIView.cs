@@ -64,9 +64,9 @@ public class ChangePetUIView : BaseUI
             if (Team[i].GetPetID() == ChangeMonster.id)
                 continue;
             DOTween.Sequence().Append(Team[i].PetImg.transform.DORotate(new Vector3(0f, 0f, -8f), 0.3f, RotateMode.LocalAxisAdd)).Append(
-             Team[i].PetImg.transform.DORotate(new Vector3(0f, 0f, 0f), 0.3f, RotateMode.LocalAxisAdd)).Append(
+             Team[i].PetImg.transform.DORotate(new Vector3(0f, 0f, 8f), 0.3f, RotateMode.LocalAxisAdd)).Append(
              Team[i].PetImg.transform.DORotate(new Vector3(0f, 0f, 15f), 0.3f, RotateMode.LocalAxisAdd)).Append(
-             Team[i].PetImg.transform.DORotate(new Vector3(0f, 0f, 0f), 0.3f, RotateMode.LocalAxisAdd)).SetLoops(-1);
+             Team[i].PetImg.transform.DORotate(new Vector3(0f, 0f, -15f), 0.3f, RotateMode.LocalAxisAdd)).SetLoops(-1).SetTarget(this);
         }
     }
 
@@ -122,6 +122,6 @@ public class ChangePetUIView : BaseUI
     }
     void OnDestroy()
     {
-        DOTween.Clear(false);
+        DOTween.Kill(this);
     }
 }

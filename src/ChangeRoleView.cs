@@ -58,9 +58,9 @@ public class ChangeRoleView : MonoBehaviour
             if (temp == null)
             {
                 UnityEngine.Debug.LogError("Error !!!");
+                continue;
             }
-            // A null prefab is only logged, so Instantiate still runs on it and the loop stops
-            // here.
+            // A null prefab is logged and its cell stays without a model.
             GameObject newSelectRole = GameObject.Instantiate(temp) as GameObject;
             newSelectRole.GetComponent<CharecterChangeCloth>().SetCloth(i);
             newSelectRole.transform.parent = roleitem.transform.Find("GameObject");

@@ -141,6 +141,7 @@ public class CharactorUIView : BaseUI
         if (temp == null)
         {
             UnityEngine.Debug.LogError("Error !!!");
+            return;
         }
         GameObject newSelectRole = GameObject.Instantiate(temp) as GameObject;
         newSelectRole.GetComponent<CharecterChangeCloth>().SetCloth(roleId);

@@ -65,7 +65,7 @@ public class FightUIView : XHFrameWork.BaseUI
     private List<PetICell> enemyPets;
 
     /// <summary>
-    /// HaveFighted blocks a second fight request after the animation; canFight stays false until
+    /// HaveFighted blocks a second fight request once one is sent; canFight stays false until
     /// both pet rows exist.
     /// </summary>
     bool HaveFighted;
@@ -135,6 +135,7 @@ public class FightUIView : XHFrameWork.BaseUI
         {
             return;
         }
+        HaveFighted = true;
         if(isTaskFight)
         {
             // Challenge fights request the level after the player's current task.
@@ -175,8 +176,6 @@ public class FightUIView : XHFrameWork.BaseUI
             }
         }
         isValidOperation = true;
-        // Set only after the whole animation, so the result panel follows the last turn.
-        HaveFighted = true;
         ShowResults();
     }
 
@@ -258,12 +257,13 @@ public class FightUIView : XHFrameWork.BaseUI
 
     void OnUserFightRecive(FightResult result)
     {
-        // A null result is only logged; the coroutine then fails on its turns.
+        // A null result is only logged; no fight is played.
         curResult = result;
 
         if (result == null)
         {
             UnityEngine.Debug.LogError("Error");
+            return;
         }
         // Started by name, so the coroutine's name must stay as is.
         this.StartCoroutine("FightDuration");

@@ -174,6 +174,8 @@ public class MainUIView : BaseUI
     {
         RewardUsedSconds = GameManger.Instance.GiftboxTime;
         RewardWaitSeconds = GameManger.Instance.GiftboxDue;
+        rewardBtn.interactable = false;
+        StopCoroutine("DoGetRewardCount");
         StartCoroutine("DoGetRewardCount");
     }
 

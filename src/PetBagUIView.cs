@@ -48,6 +48,9 @@ public class PetBagUIView : BaseUI
         {
             if (teamIds[i] == -1)
             {
+                // An empty slot gets its listener too, for a pet that UpdateTeam moves into it.
+                PetBagCell empty = PetTeam[i];
+                empty.ClickBtn.onClick.AddListener(() => { OnPetClick(empty.gameObject); });
                 PetTeam[i].Hide();
             }
             else
@@ -178,6 +181,8 @@ public class PetBagUIView : BaseUI
         sortList.Clear();
         sortList = new List<PetBagCell>(bagDic.Values);
         DoSort();
+
+        PetsScrollView.content.sizeDelta = new Vector2(PetsScrollView.content.sizeDelta.x, monsters.Count * 0.333333f * 360 + 500);
     }
 
     /// <summary>

@@ -251,8 +251,8 @@ public class PetUIView : BaseUI
         {
             // Books are not deducted here; the level change is sent to the server and the labels
             // refresh when it replies.
-            SetPetExp();
             CurMonster.level++;
+            SetPetExp();
             NetManager.Instance.MonsterLevelup(CurMonster.id);
             
         }

@@ -42,7 +42,8 @@ public class TreasureHunterPart : MonoBehaviour
         //地图的刷新
         this.AllGo.SetActive(true);
 
-        Reset();
+        if (isNeedReset)
+            Reset();
     }
 
     /// <summary>

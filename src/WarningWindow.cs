@@ -32,6 +32,8 @@ public class WarningWindow : MonoBehaviour
             cancelText.text = value.CancelString;
         }
 
+        // A pending auto-close belongs to the message this one replaces.
+        CancelInvoke("Close");
         if (value.Delay > 0)
         {
             // Auto-close after Delay seconds; Close cancels this timer so a manual close does not

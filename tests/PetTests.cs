@@ -148,4 +148,47 @@ public class PetTests : GameTest
         Assert.NotNull(Find("PetBagUI/Team/" + pet));
         Assert.NotNull(Find("PetBagUI/Scroll/Content/" + c));
     }
+
+    // The change screen shakes the other slots in place and, closed, stops no other screen's
+    // tweens; a slot empty when the bag opened answers clicks once a pet moves into it.
+    [Fact]
+    public void ChangeTeamShakesInPlaceAndFillsAnEmptySlotThatOpensItsPet()
+    {
+        StartGame();
+        int starter = ThePlayer.mon1;
+        CatchPets(1);
+        int pet = ThePlayer.mon2;
+        OpenBag();
+        Driver.Click("PetBagUI/Team/" + pet);
+        Driver.Wait(0.2f);
+        Driver.Click("PetUI/FightBtn");
+        Driver.Wait(0.2f);
+        // A round turns the other pets to -8 degrees, back, to 15 and back.
+        float most = 0;
+        for (int i = 0; i < 65; i++, Driver.Frames(1))
+        {
+            float z = Find("ChangePetUI/Team/1/Img").transform.localEulerAngles.z;
+            most = Mathf.Max(most, z > 180 ? z - 360 : z);
+        }
+        Assert.InRange(most, 14f, 15.5f);
+
+        Transform gift = Find("MainUI/GetRewardBtn").transform; // pulses: the first gift is due
+        Driver.Click("ChangePetUI/Team/3");
+        Driver.Wait(0.5f);
+        Assert.Equal(new[] { starter, -1, pet }, new[] { ThePlayer.mon1, ThePlayer.mon2, ThePlayer.mon3 });
+        Vector3 scale = gift.localScale;
+        Driver.Wait(0.25f);
+        Assert.NotEqual(scale, gift.localScale);
+        // The starter takes the emptied second slot, so only the third bears the pet's name.
+        Driver.Click("PetBagUI/Team/" + starter);
+        Driver.Wait(0.2f);
+        Driver.Click("PetUI/FightBtn");
+        Driver.Wait(0.2f);
+        Driver.Click("ChangePetUI/Team/2");
+        Driver.Wait(0.5f);
+        Assert.Equal(new[] { -1, starter, pet }, new[] { ThePlayer.mon1, ThePlayer.mon2, ThePlayer.mon3 });
+        Driver.Click("PetBagUI/Team/" + pet);
+        Driver.Wait(0.2f);
+        Assert.Equal(EnumUIType.PetUI, UIManager.Instance.CurrentUI);
+    }
 }

@@ -7,13 +7,14 @@ public class TaskTests : GameTest
     public TaskTests(ServerFixture server) : base(server) { }
 
     /// <summary>Opens a level's prize menu, challenges it and plays the fight to its result.</summary>
-    protected static void Challenge(int level)
+    protected static void Challenge(int level, int taps = 1)
     {
         Driver.Click("TaskMap/Levels/" + level);
         Driver.Wait(0.2f);
         Driver.Click("TaskMap/PopMenu/ChallengeBtn");
         Driver.Wait(6);
-        Driver.Click("FightUI/MainPanel/FightBtn");
+        for (int i = 0; i < taps; i++)
+            Driver.Click("FightUI/MainPanel/FightBtn");
         Driver.Wait(15);
     }
 
@@ -50,7 +51,8 @@ public class TaskTests : GameTest
         Assert.Equal(2, TaskMapManager.Instance.CurLevel);
     }
 
-    // A lost challenge shows the lose panel only, pays nothing and keeps the level open.
+    // A lost challenge shows the lose panel only, pays nothing and keeps the level open; a second
+    // tap before the reply fights no second time.
     [Fact]
     public void LosingAChallengeShowsTheLosePanel()
     {
@@ -60,7 +62,10 @@ public class TaskTests : GameTest
         Challenge(1);
         Driver.Click("FightUI/Result/QuitBtn");
         Driver.Wait(0.5f);
-        Challenge(2);
+        int fights = 0;
+        GM.UserFightRecive += r => fights++;
+        Challenge(2, 2);
+        Assert.Equal(1, fights);
         Assert.Equal("You Lose!", Label("FightUI/Result/Info"));
         Assert.True(Shown("FightUI/Result/Task/Lose"));
         Assert.False(Shown("FightUI/Result/Task/Win"));

@@ -94,9 +94,9 @@ namespace Beltera
         {
             if (interstitial!=null &&interstitial.IsLoaded())
             {
-               // Resetting the catch counter stops the next catch from showing another ad right
+               // Setting the catch counter to 1 stops the next catch from showing another ad right
                // after this one.
-               Singleton<GameManger>.Instance.CatchCount = 0;
+               Singleton<GameManger>.Instance.CatchCount = 1;
                 interstitial.Show();
             }
             else {

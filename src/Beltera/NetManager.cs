@@ -86,11 +86,10 @@ namespace Beltera
             form.AddField("os", SystemInfo.operatingSystem);
             form.AddField("language", Application.systemLanguage.ToString());
             form.AddField("version", CLIENT_VERSION.ToString());
-            // float.ToString() follows the current culture, so the decimal separator depends on
-            // the device's regional setting.
-            form.AddField("lat", latitude.ToString());
-            form.AddField("lon", longtitude.ToString());
-            form.AddField("alt", altitude.ToString());
+            // Written with a decimal point whatever the device's regional setting.
+            form.AddField("lat", latitude.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            form.AddField("lon", longtitude.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            form.AddField("alt", altitude.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
             string url = ServerBaseUrl + "user/init";
             ObservableWWW.Post(url, form).Subscribe(
@@ -1916,8 +1915,8 @@ namespace Beltera
                             Beltera.GameManger.Instance.ThePlayer.bait = data["bait"].AsInt;
                             Beltera.GameManger.Instance.ThePlayer.candy = data["candy"].AsInt;
                             Beltera.GameManger.Instance.ThePlayer.expbooks = data["expbooks"].AsInt;
-                            Beltera.GameManger.Instance.ThePlayer.lat = data["lat"].AsInt;
-                            Beltera.GameManger.Instance.ThePlayer.lon = data["lon"].AsInt;
+                            Beltera.GameManger.Instance.ThePlayer.lat = data["lat"].AsFloat;
+                            Beltera.GameManger.Instance.ThePlayer.lon = data["lon"].AsFloat;
 
                             Beltera.GameManger.Instance.ThePlayer.shoes = data["shoes"].AsInt;
                             Beltera.GameManger.Instance.ThePlayer.mon1 = data["mon1"].AsInt;

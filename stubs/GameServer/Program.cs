@@ -231,7 +231,7 @@ static class Program
         if (Coord(f, "lat", 90, out double lat) && Coord(f, "lon", 180, out double lon)) { u.lat = lat; u.lon = lon; }
         return Ok("session", u.session, "name", u.name, "model", u.model, "gold", u.gold, "level", u.level, "exp", u.exp,
             "cups", u.cups, "balls", u.balls, "picks", u.picks, "bait", u.bait, "candy", u.candy, "expbooks", u.expbooks,
-            "lat", (int)u.lat, "lon", (int)u.lon, "shoes", u.shoes, "mon1", u.team[0], "mon2", u.team[1], "mon3", u.team[2],
+            "lat", u.lat, "lon", u.lon, "shoes", u.shoes, "mon1", u.team[0], "mon2", u.team[1], "mon3", u.team[2],
             "task", u.task, "map_url", baseUrl, "giftbox_due", GiftDue, "giftbox_time", GiftTime(u), "monsters", u.mons.Values,
             "viewrange", 1, "levelinfo", LevelInfo, "monlevels", MonLevels, "taskprize", TaskPrize);
     }
