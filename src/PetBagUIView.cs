@@ -46,25 +46,22 @@ public class PetBagUIView : BaseUI
         // Assumes PetTeam has at least three slots; -1 in a team id means the slot is empty.
         for (int i = 0; i < 3; i++)
         {
+            PetBagCell cell = PetTeam[i].GetComponent<PetBagCell>();
+            // InitTeam runs once from Start, so each slot, an empty one too, gets exactly one click
+            // listener; UpdateTeam re-targets slots only by renaming them.
+            cell.ClickBtn.onClick.AddListener(() => {
+                // The click handler reads the id back from the object name, so the name must
+                // be set before any click.
+                OnPetClick(cell.gameObject);
+            });
             if (teamIds[i] == -1)
             {
-                // An empty slot gets its listener too, for a pet that UpdateTeam moves into it.
-                PetBagCell empty = PetTeam[i];
-                empty.ClickBtn.onClick.AddListener(() => { OnPetClick(empty.gameObject); });
                 PetTeam[i].Hide();
             }
             else
             {
-                PetBagCell cell = PetTeam[i].GetComponent<PetBagCell>();
                 cell.gameObject.name = teamIds[i].ToString();
                 cell.SetPet(GameManger.Instance.UserMonsters[teamIds[i]]);
-                // InitTeam runs once from Start, so each slot gets exactly one click listener;
-                // UpdateTeam re-targets slots only by renaming them.
-                cell.ClickBtn.onClick.AddListener(() => {
-                    // The click handler reads the id back from the object name, so the name must
-                    // be set before any click.
-                    OnPetClick(cell.gameObject);
-                });
             }
         }
     }

@@ -52,6 +52,15 @@ public class PetTests : GameTest
         Driver.Wait(0.2f);
     }
 
+    /// <summary>Opens a bag cell's pet screen, then its change-team screen.</summary>
+    protected static void OpenChangeTeam(string cell)
+    {
+        Driver.Click("PetBagUI/" + cell);
+        Driver.Wait(0.2f);
+        Driver.Click("PetUI/FightBtn");
+        Driver.Wait(0.2f);
+    }
+
     // The starter (life 100, attack 20, skill 35 once) has CP sqrt(100 * 55 / 2) = 52.4.
     [Fact]
     public void BagShowsTheTeamAndTheOthersByCpAndOpensAPet()
@@ -127,10 +136,7 @@ public class PetTests : GameTest
         CatchPets(3);
         int a = ThePlayer.mon1, b = ThePlayer.mon2, c = ThePlayer.mon3;
         OpenBag();
-        Driver.Click("PetBagUI/Team/" + b);
-        Driver.Wait(0.2f);
-        Driver.Click("PetUI/FightBtn");
-        Driver.Wait(0.2f);
+        OpenChangeTeam("Team/" + b);
         Assert.Equal(GM.UserMonsters[b].name, Label("ChangePetUI/ChangePet/Name"));
         Driver.Click("ChangePetUI/Team/1");
         Driver.Wait(0.5f);
@@ -138,10 +144,7 @@ public class PetTests : GameTest
         Assert.Equal(EnumUIType.PetBagUI, UIManager.Instance.CurrentUI);
 
         string pet = Find("PetBagUI/Scroll/Content").transform.GetChild(0).name;
-        Driver.Click("PetBagUI/Scroll/Content/" + pet);
-        Driver.Wait(0.2f);
-        Driver.Click("PetUI/FightBtn");
-        Driver.Wait(0.2f);
+        OpenChangeTeam("Scroll/Content/" + pet);
         Driver.Click("ChangePetUI/Team/3");
         Driver.Wait(0.5f);
         Assert.Equal(new[] { b, a, int.Parse(pet) }, new[] { ThePlayer.mon1, ThePlayer.mon2, ThePlayer.mon3 });
@@ -159,10 +162,7 @@ public class PetTests : GameTest
         CatchPets(1);
         int pet = ThePlayer.mon2;
         OpenBag();
-        Driver.Click("PetBagUI/Team/" + pet);
-        Driver.Wait(0.2f);
-        Driver.Click("PetUI/FightBtn");
-        Driver.Wait(0.2f);
+        OpenChangeTeam("Team/" + pet);
         // A round turns the other pets to -8 degrees, back, to 15 and back.
         float most = 0;
         for (int i = 0; i < 65; i++, Driver.Frames(1))
@@ -180,10 +180,7 @@ public class PetTests : GameTest
         Driver.Wait(0.25f);
         Assert.NotEqual(scale, gift.localScale);
         // The starter takes the emptied second slot, so only the third bears the pet's name.
-        Driver.Click("PetBagUI/Team/" + starter);
-        Driver.Wait(0.2f);
-        Driver.Click("PetUI/FightBtn");
-        Driver.Wait(0.2f);
+        OpenChangeTeam("Team/" + starter);
         Driver.Click("ChangePetUI/Team/2");
         Driver.Wait(0.5f);
         Assert.Equal(new[] { -1, starter, pet }, new[] { ThePlayer.mon1, ThePlayer.mon2, ThePlayer.mon3 });
