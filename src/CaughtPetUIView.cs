@@ -480,12 +480,12 @@ public class CaughtPetUIView : BaseUI
     {
         PetNameLabel.text = CurrentPet.name;
         string commonPath = "UIImage/";
-        string image_3_22 = "18_3";
-        string image_1 = "18_1";
-        string image_3_6 = "23_3";
-        string image_2 = "23_1";
-        string third_part = string.Empty;
-        string first_part = string.Empty;
+        string waterTitle = "18_3";
+        string grassTitle = "18_1";
+        string waterLogo = "23_3";
+        string grassLogo = "23_1";
+        string logoPath = string.Empty;
+        string titlePath = string.Empty;
         if (CurrentPet.mid < 100)
         {
         }
@@ -493,20 +493,20 @@ public class CaughtPetUIView : BaseUI
         {
             if (CurrentPet.mid < 200)
             {
-                first_part = commonPath + image_1;
-                third_part = commonPath + image_2;
+                titlePath = commonPath + grassTitle;
+                logoPath = commonPath + grassLogo;
             }
             else
             {
-                first_part = commonPath + image_3_22;
-                third_part = commonPath + image_3_6;
+                titlePath = commonPath + waterTitle;
+                logoPath = commonPath + waterLogo;
             }
 
-            Sprite first_part_sp = Resources.Load<Sprite>(first_part);
-            Sprite third_part_sp = Resources.Load<Sprite>(third_part);
+            Sprite titleSprite = Resources.Load<Sprite>(titlePath);
+            Sprite logoSprite = Resources.Load<Sprite>(logoPath);
 
-            PetTitleImg.sprite = first_part_sp;
-            PetKindLogo.sprite = third_part_sp;
+            PetTitleImg.sprite = titleSprite;
+            PetKindLogo.sprite = logoSprite;
         }
     }
     void ShowPet()
@@ -548,24 +548,24 @@ public class CaughtPetUIView : BaseUI
     }
     void SetRarityName()
     {
-        string tmpstring = string.Empty;
+        string rarityName = string.Empty;
         if (CurrentPet.rarity == 1)
         {
-            tmpstring = "<color=#13CB00FF>Common</color>";
+            rarityName = "<color=#13CB00FF>Common</color>";
         }
         else if (CurrentPet.rarity == 2)
         {
-            tmpstring = "<color=#0078FFFF>Rare</color>";
+            rarityName = "<color=#0078FFFF>Rare</color>";
         }
         else if (CurrentPet.rarity == 3)
         {
-            tmpstring = "<color=#9C00FFFF>Epic</color>";
+            rarityName = "<color=#9C00FFFF>Epic</color>";
         }
         else
         {
-            tmpstring = "<color=#FFFFFFFF>Unkown</color>";
+            rarityName = "<color=#FFFFFFFF>Unkown</color>";
         }
-        RarityText.text = tmpstring;
+        RarityText.text = rarityName;
     }
     void SetLayer(Transform trans, string lname)
     {

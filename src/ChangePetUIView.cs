@@ -94,28 +94,28 @@ public class ChangePetUIView : BaseUI
         if (Team[index].GetPetID() == changeOrderID)
             return;
 
-        int[] array = new int[3];
-        for (int i = 0; i < array.Length; ++i)
-            array[i] = Team[i].GetPetID();
+        int[] teamIds = new int[3];
+        for (int i = 0; i < teamIds.Length; ++i)
+            teamIds[i] = Team[i].GetPetID();
 
         if (changeOrder)
         {
             int original_index = changeOrderIndex;
             int change_index = index;
-            int tmpID = array[original_index];
-            array[original_index] = array[change_index];
-            array[change_index] = tmpID;
+            int tmpID = teamIds[original_index];
+            teamIds[original_index] = teamIds[change_index];
+            teamIds[change_index] = tmpID;
         }
         else
         {
-            array[index] = ChangeMonster.id;
+            teamIds[index] = ChangeMonster.id;
         }
 
-        Singleton<Beltera.NetManager>.Instance.ChangeMonsters(array[0], array[1], array[2]);
+        Singleton<Beltera.NetManager>.Instance.ChangeMonsters(teamIds[0], teamIds[1], teamIds[2]);
         Beltera.Player player = Singleton<Beltera.GameManger>.Instance.ThePlayer;
-        player.mon1 = array[0];
-        player.mon2 = array[1];
-        player.mon3 = array[2];
+        player.mon1 = teamIds[0];
+        player.mon2 = teamIds[1];
+        player.mon3 = teamIds[2];
         UIManager.Instance.CloseUI(GetUIType());
         UIManager.Instance.CloseUI(EnumUIType.PetUI);
         UIManager.Instance.UpdateUserInfo = true;

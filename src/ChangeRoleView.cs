@@ -48,20 +48,20 @@ public class ChangeRoleView : MonoBehaviour
             roleitem.transform.localScale = new Vector3(1, 1, 1);
             roleitem.transform.localPosition = Vector3.zero;
 
-            GameObject temp = GameManger.Instance.LoadPrefab(MapObjectType.Npc, i);
+            GameObject rolePrefab = GameManger.Instance.LoadPrefab(MapObjectType.Npc, i);
 
             // Registered before the model is built so SelectedRole can reset any cell by its role
             // id.
             _rolesDics.Add(i, roleitem.GetComponent<RoleItemCell>());
 
             roleitem.transform.name = i.ToString();
-            if (temp == null)
+            if (rolePrefab == null)
             {
                 UnityEngine.Debug.LogError("Error !!!");
                 continue;
             }
             // A null prefab is logged and its cell stays without a model.
-            GameObject newSelectRole = GameObject.Instantiate(temp) as GameObject;
+            GameObject newSelectRole = GameObject.Instantiate(rolePrefab) as GameObject;
             newSelectRole.GetComponent<CharecterChangeCloth>().SetCloth(i);
             newSelectRole.transform.parent = roleitem.transform.Find("GameObject");
 

@@ -137,13 +137,13 @@ public class CharactorUIView : BaseUI
     public void SetPlayerModel()
     {
         int roleId = GameManger.Instance.ThePlayer.model;
-        GameObject temp = GameManger.Instance.LoadPrefab(MapObjectType.Npc, roleId);
-        if (temp == null)
+        GameObject rolePrefab = GameManger.Instance.LoadPrefab(MapObjectType.Npc, roleId);
+        if (rolePrefab == null)
         {
             UnityEngine.Debug.LogError("Error !!!");
             return;
         }
-        GameObject newSelectRole = GameObject.Instantiate(temp) as GameObject;
+        GameObject newSelectRole = GameObject.Instantiate(rolePrefab) as GameObject;
         newSelectRole.GetComponent<CharecterChangeCloth>().SetCloth(roleId);
         // The previous model is removed so only one character stays under the parent; Destroy
         // takes effect at frame end.

@@ -12,13 +12,13 @@ public class CharecterChangeCloth : MonoBehaviour
     {
         // Each renderer's material is touched, so every instance gets its own copy of the texture
         // assignment.
-        MeshRenderer[] ddd = this.transform.GetComponentsInChildren<MeshRenderer>();
+        MeshRenderer[] renderers = this.transform.GetComponentsInChildren<MeshRenderer>();
         // The texture file comes from the role index, so model and cloth ids must stay aligned.
         string thePath = UtilPath.GetPlayerCloth(index);
-        Texture text = Resources.Load<Texture>(Path + thePath);
-        for (int i = 0; i < ddd.Length; i++)
+        Texture texture = Resources.Load<Texture>(Path + thePath);
+        for (int i = 0; i < renderers.Length; i++)
         {
-            ddd[i].material.mainTexture = text;
+            renderers[i].material.mainTexture = texture;
         }
     }
 }

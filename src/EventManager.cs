@@ -27,13 +27,13 @@ public class EventManager
         {
             return false;
         }
-        bool isAstral = Singleton<UIManager>.Instance.CurrentUI == EnumUIType.MainUI;
+        bool isMainUI = Singleton<UIManager>.Instance.CurrentUI == EnumUIType.MainUI;
 
         bool hasJoystick = false;
         GameObject selectedObj = UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject;
         if (selectedObj != null) hasJoystick = (selectedObj.tag == "Joystick");
 
-        return isAstral && !hasJoystick && !BlockEventRecive;
+        return isMainUI && !hasJoystick && !BlockEventRecive;
 
     }
 

@@ -190,8 +190,8 @@ public class FightUIView : XHFrameWork.BaseUI
         }
 
         string curPath = UtilPath.GetRolePath(GameManger.Instance.ThePlayer.model);
-        GameObject tempGo = Resources.Load<GameObject>(curPath);
-        GameObject playerModelGo = GameObject.Instantiate(tempGo) as GameObject;
+        GameObject rolePrefab = Resources.Load<GameObject>(curPath);
+        GameObject playerModelGo = GameObject.Instantiate(rolePrefab) as GameObject;
         playerModelGo.transform.parent = PlayerModelParentTrans;
         playerModelGo.transform.localScale = new Vector3(20, 20, 20);
         playerModelGo.transform.localPosition = new Vector3(0, 0, -100);
@@ -207,19 +207,19 @@ public class FightUIView : XHFrameWork.BaseUI
         {
             this.NormalRewardsGo.SetActive(false);
             this.TaskRewardsGo.SetActive(true);
-            TaskPrize aa;
+            TaskPrize prize;
             // Without a prize entry for this challenge level neither win nor lose panel is
             // switched on.
-            if (GameManger.Instance.TaskPrizes.TryGetValue(challegeLevel, out aa))
+            if (GameManger.Instance.TaskPrizes.TryGetValue(challegeLevel, out prize))
             {
                 if (curResult.isWin)
                 {
                     TaskWin.SetActive(true);
                     TaskLose.SetActive(false);
 
-                    TaskCoin.text = "+" + aa.gold.ToString();
-                    TaskBall.text = "+" + aa.balls.ToString();
-                    TaskCandy.text = "+" + aa.candy.ToString();
+                    TaskCoin.text = "+" + prize.gold.ToString();
+                    TaskBall.text = "+" + prize.balls.ToString();
+                    TaskCandy.text = "+" + prize.candy.ToString();
                 } else {
                     TaskWin.SetActive(false);
                     TaskLose.SetActive(true);
@@ -329,8 +329,8 @@ public class FightUIView : XHFrameWork.BaseUI
 
     private void InitPlayerData()
     {
-        GameObject temp = Resources.Load<GameObject>(UtilPath.GetUIPetCellPath());
-        if (temp == null)
+        GameObject cellPrefab = Resources.Load<GameObject>(UtilPath.GetUIPetCellPath());
+        if (cellPrefab == null)
         {
             UnityEngine.Debug.LogError("Error!");
         }
@@ -338,7 +338,7 @@ public class FightUIView : XHFrameWork.BaseUI
         Player player = GameManger.Instance.ThePlayer;
         PlayerPets = new List<PetICell>();
         // mon 0
-        GameObject newPlayerMonster1 = GameObject.Instantiate(temp) as GameObject;
+        GameObject newPlayerMonster1 = GameObject.Instantiate(cellPrefab) as GameObject;
         newPlayerMonster1.transform.parent = PlayerPetsLayout.transform;
         newPlayerMonster1.transform.localScale = new Vector3(1, 1, 1);
         newPlayerMonster1.transform.localPosition = Vector3.zero;
@@ -355,7 +355,7 @@ public class FightUIView : XHFrameWork.BaseUI
             pet1.SetPet(apet1);
         }
         // mon 1
-        GameObject newPlayerMonster2 = GameObject.Instantiate(temp) as GameObject;
+        GameObject newPlayerMonster2 = GameObject.Instantiate(cellPrefab) as GameObject;
         newPlayerMonster2.transform.parent = PlayerPetsLayout.transform;
         newPlayerMonster2.transform.localScale = new Vector3(1, 1, 1);
         newPlayerMonster2.transform.localPosition = Vector3.zero;
@@ -371,7 +371,7 @@ public class FightUIView : XHFrameWork.BaseUI
             PlayerPets.Add(pet2);
         }
         // mon 2
-        GameObject newPlayerMonster3 = GameObject.Instantiate(temp) as GameObject;
+        GameObject newPlayerMonster3 = GameObject.Instantiate(cellPrefab) as GameObject;
         newPlayerMonster3.transform.parent = PlayerPetsLayout.transform;
         newPlayerMonster3.transform.localScale = new Vector3(1, 1, 1);
         newPlayerMonster3.transform.localPosition = Vector3.zero;
@@ -390,8 +390,8 @@ public class FightUIView : XHFrameWork.BaseUI
 
     private void InitEnemeyData()
     {
-        GameObject temp = Resources.Load<GameObject>(UtilPath.GetUIPetCellPath());
-        if (temp == null)
+        GameObject cellPrefab = Resources.Load<GameObject>(UtilPath.GetUIPetCellPath());
+        if (cellPrefab == null)
         {
             UnityEngine.Debug.LogError("Error!");
         }
@@ -406,7 +406,7 @@ public class FightUIView : XHFrameWork.BaseUI
             // Create the monster
             for (int i = 0; i < 3; i++)
             {
-                GameObject newEnemyMonsterGo = GameObject.Instantiate(temp) as GameObject;
+                GameObject newEnemyMonsterGo = GameObject.Instantiate(cellPrefab) as GameObject;
                 newEnemyMonsterGo.transform.parent = EnemyPetsLayout.transform;
                 newEnemyMonsterGo.transform.localScale = new Vector3(1, 1, 1);
                 newEnemyMonsterGo.transform.localPosition = Vector3.zero;
@@ -426,7 +426,7 @@ public class FightUIView : XHFrameWork.BaseUI
 
             for (int i = 0; i < 3; i++)
             {
-                GameObject newEnemyMonsterGo = GameObject.Instantiate(temp) as GameObject;
+                GameObject newEnemyMonsterGo = GameObject.Instantiate(cellPrefab) as GameObject;
                 newEnemyMonsterGo.transform.parent = EnemyPetsLayout.transform;
                 newEnemyMonsterGo.transform.localScale = new Vector3(1, 1, 1);
                 newEnemyMonsterGo.transform.localPosition = Vector3.zero;

@@ -106,13 +106,13 @@ public class PetBagUIView : BaseUI
     }
 
     /// <summary>
-    /// Reconciles the cells with UserMonsters: ids collected in removeIds are the ones kept, and
-    /// every other cell is destroyed afterwards.
+    /// Reconciles the cells with UserMonsters: ids collected in keptIds stay, and every other cell
+    /// is destroyed afterwards.
     /// </summary>
     void UpdatePets()
     {
         Dictionary<int, Monster>.ValueCollection monsters = GameManger.Instance.UserMonsters.Values;
-        List<int> removeIds = new List<int>();
+        List<int> keptIds = new List<int>();
 
         Player player = GameManger.Instance.ThePlayer;
         foreach (Monster mon in monsters)
@@ -123,7 +123,7 @@ public class PetBagUIView : BaseUI
             if (bagDic.TryGetValue(mon.id, out cell))
             {
                 // A cell whose monster joined the team is destroyed here, but its id is not added
-                // to removeIds, so the pass below removes its dictionary entry.
+                // to keptIds, so the pass below removes its dictionary entry.
                 if (isInTeam)
                 {
                     GameObject.Destroy(cell.gameObject);
@@ -131,7 +131,7 @@ public class PetBagUIView : BaseUI
                 else
                 {
                     cell.UpdateData(mon);
-                    removeIds.Add(mon.id);
+                    keptIds.Add(mon.id);
                 }
             }
             else
@@ -153,7 +153,7 @@ public class PetBagUIView : BaseUI
                 bagCell.SetPet(mon);
 
                 bagDic.Add(mon.id, bagCell);
-                removeIds.Add(mon.id);
+                keptIds.Add(mon.id);
             }
         }
 
@@ -161,7 +161,7 @@ public class PetBagUIView : BaseUI
         List<int> allIds = new List<int>(bagDic.Keys);
         foreach (int key in allIds)
         {        
-            if(!removeIds.Contains(key))
+            if(!keptIds.Contains(key))
             {
                 PetBagCell cell;
                 if (bagDic.TryGetValue(key, out cell))

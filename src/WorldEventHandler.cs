@@ -54,10 +54,10 @@ public class WorldEventHandler : MonoBehaviour {
                     {
                         Singleton<UIManager>.Instance.OpenUI(EnumUIType.CaughtPetUI, hit.collider.gameObject);
                         // The monster is kept alive while the catch screen is open.
-                        DoAutoDestroy d = hit.collider.gameObject.GetComponent<DoAutoDestroy>();
-                        if (d != null)
+                        DoAutoDestroy autoDestroy = hit.collider.gameObject.GetComponent<DoAutoDestroy>();
+                        if (autoDestroy != null)
                         {
-                            d.CancelDelete = true;
+                            autoDestroy.CancelDelete = true;
                         }
                     }
                     else
@@ -68,10 +68,10 @@ public class WorldEventHandler : MonoBehaviour {
                 case "NPC":
                     if (!IsOutOfTouchRange(hit.collider.gameObject.transform.position))
                     {
-                        var m_player = Singleton<GameManger>.Instance.ThePlayer;
+                        var player = Singleton<GameManger>.Instance.ThePlayer;
                         // A value of -1 in all three slots means no monster is assigned, so a
                         // fight cannot start.
-                        if (m_player.mon1 == -1 && m_player.mon2 == -1 && m_player.mon3 == -1)
+                        if (player.mon1 == -1 && player.mon2 == -1 && player.mon3 == -1)
                         {
                             DDOLSingleton<WarningWindowManager>.Instance.ShowMesasgeBox(new WarningMessage(WarningMessage.MessageEnumType.BlueWarning,
                                 "Sorry",

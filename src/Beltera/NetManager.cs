@@ -1839,11 +1839,11 @@ namespace Beltera
                                     rp.name = node["name"];
                                     rp.cups = node["cups"].AsInt;
                                     rp.TopValue = topvalue++;
-                                    JSONNode tipnodes = node["monsters"];                                   
+                                    JSONNode petNodes = node["monsters"];                                   
                                     int k = 0;                             
                                     rp.pets.Clear();
 
-                                    foreach (JSONNode subnode in tipnodes.Childs)
+                                    foreach (JSONNode subnode in petNodes.Childs)
                                     {
                                         k++;
                                         // k counts from 1, so only the first three monsters become
