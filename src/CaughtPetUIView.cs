@@ -92,13 +92,13 @@ public class CaughtPetUIView : BaseUI
             UIManager.Instance.ShowTutorial(GetUIType());
         });
         Button _ARCameraSwitch = transform.Find("DoCaught/UIPanel/ARSwitchBtn").GetComponent<Button>();
-        _ARCameraSwitch.onClick.AddListener(new UnityEngine.Events.UnityAction(ARSwitch));
+        _ARCameraSwitch.onClick.AddListener(ARSwitch);
         Button _backBtn = transform.Find("DoCaught/UIPanel/BackBtn").GetComponent<Button>();
-        _backBtn.onClick.AddListener(new UnityEngine.Events.UnityAction(ShowMainUI));
+        _backBtn.onClick.AddListener(ShowMainUI);
         Button _resultOk = transform.Find("Success/OkBtn").GetComponent<Button>();
-        _resultOk.onClick.AddListener(new UnityEngine.Events.UnityAction(ShowMainUI));
+        _resultOk.onClick.AddListener(ShowMainUI);
         Button _feedBtn = transform.Find("DoCaught/UIPanel/FeedBtn").GetComponent<Button>();
-        _feedBtn.onClick.AddListener(new UnityEngine.Events.UnityAction(UseCandy));
+        _feedBtn.onClick.AddListener(UseCandy);
 
         _doCaughtPanel = transform.Find("DoCaught").gameObject;
         _doCaughtUIPanel = transform.Find("DoCaught/UIPanel").gameObject;
@@ -161,7 +161,7 @@ public class CaughtPetUIView : BaseUI
     void InitPet()
     {
         GameObject thePet = GameManger.Instance.LoadPrefab(MapObjectType.Monster, CurrentPet.mid);
-        GameObject go = Instantiate(thePet) as GameObject;
+        GameObject go = Instantiate(thePet);
         PetGo = go;
         if (PetParentTrans.childCount > 0)
             Destroy(PetParentTrans.GetChild(0).gameObject);

@@ -43,7 +43,7 @@ public class ChangeRoleView : MonoBehaviour
         // Init the roleScorllView childs
         for (int i = 0; i < 22; ++i)
         {
-            GameObject roleitem = GameObject.Instantiate(roleItemPrefab) as GameObject;
+            GameObject roleitem = GameObject.Instantiate(roleItemPrefab);
             roleitem.transform.parent = RolesScrollRect.content;
             roleitem.transform.localScale = new Vector3(1, 1, 1);
             roleitem.transform.localPosition = Vector3.zero;
@@ -61,7 +61,7 @@ public class ChangeRoleView : MonoBehaviour
                 continue;
             }
             // A null prefab is logged and its cell stays without a model.
-            GameObject newSelectRole = GameObject.Instantiate(rolePrefab) as GameObject;
+            GameObject newSelectRole = GameObject.Instantiate(rolePrefab);
             newSelectRole.GetComponent<CharecterChangeCloth>().SetCloth(i);
             newSelectRole.transform.parent = roleitem.transform.Find("GameObject");
 

@@ -143,7 +143,7 @@ public class CharactorUIView : BaseUI
             UnityEngine.Debug.LogError("Error !!!");
             return;
         }
-        GameObject newSelectRole = GameObject.Instantiate(rolePrefab) as GameObject;
+        GameObject newSelectRole = GameObject.Instantiate(rolePrefab);
         newSelectRole.GetComponent<CharecterChangeCloth>().SetCloth(roleId);
         // The previous model is removed so only one character stays under the parent; Destroy
         // takes effect at frame end.

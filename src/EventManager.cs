@@ -10,7 +10,6 @@ public class EventManager
     /// </summary>
     public static bool IsClickedUIControl(out bool isValid)
     {
-        isValid = false;
         isValid = true;
 
         if (UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject())

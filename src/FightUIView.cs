@@ -191,7 +191,7 @@ public class FightUIView : XHFrameWork.BaseUI
 
         string curPath = UtilPath.GetRolePath(GameManger.Instance.ThePlayer.model);
         GameObject rolePrefab = Resources.Load<GameObject>(curPath);
-        GameObject playerModelGo = GameObject.Instantiate(rolePrefab) as GameObject;
+        GameObject playerModelGo = GameObject.Instantiate(rolePrefab);
         playerModelGo.transform.parent = PlayerModelParentTrans;
         playerModelGo.transform.localScale = new Vector3(20, 20, 20);
         playerModelGo.transform.localPosition = new Vector3(0, 0, -100);
@@ -338,7 +338,7 @@ public class FightUIView : XHFrameWork.BaseUI
         Player player = GameManger.Instance.ThePlayer;
         PlayerPets = new List<PetICell>();
         // mon 0
-        GameObject newPlayerMonster1 = GameObject.Instantiate(cellPrefab) as GameObject;
+        GameObject newPlayerMonster1 = GameObject.Instantiate(cellPrefab);
         newPlayerMonster1.transform.parent = PlayerPetsLayout.transform;
         newPlayerMonster1.transform.localScale = new Vector3(1, 1, 1);
         newPlayerMonster1.transform.localPosition = Vector3.zero;
@@ -355,7 +355,7 @@ public class FightUIView : XHFrameWork.BaseUI
             pet1.SetPet(apet1);
         }
         // mon 1
-        GameObject newPlayerMonster2 = GameObject.Instantiate(cellPrefab) as GameObject;
+        GameObject newPlayerMonster2 = GameObject.Instantiate(cellPrefab);
         newPlayerMonster2.transform.parent = PlayerPetsLayout.transform;
         newPlayerMonster2.transform.localScale = new Vector3(1, 1, 1);
         newPlayerMonster2.transform.localPosition = Vector3.zero;
@@ -371,7 +371,7 @@ public class FightUIView : XHFrameWork.BaseUI
             PlayerPets.Add(pet2);
         }
         // mon 2
-        GameObject newPlayerMonster3 = GameObject.Instantiate(cellPrefab) as GameObject;
+        GameObject newPlayerMonster3 = GameObject.Instantiate(cellPrefab);
         newPlayerMonster3.transform.parent = PlayerPetsLayout.transform;
         newPlayerMonster3.transform.localScale = new Vector3(1, 1, 1);
         newPlayerMonster3.transform.localPosition = Vector3.zero;
@@ -406,7 +406,7 @@ public class FightUIView : XHFrameWork.BaseUI
             // Create the monster
             for (int i = 0; i < 3; i++)
             {
-                GameObject newEnemyMonsterGo = GameObject.Instantiate(cellPrefab) as GameObject;
+                GameObject newEnemyMonsterGo = GameObject.Instantiate(cellPrefab);
                 newEnemyMonsterGo.transform.parent = EnemyPetsLayout.transform;
                 newEnemyMonsterGo.transform.localScale = new Vector3(1, 1, 1);
                 newEnemyMonsterGo.transform.localPosition = Vector3.zero;
@@ -426,7 +426,7 @@ public class FightUIView : XHFrameWork.BaseUI
 
             for (int i = 0; i < 3; i++)
             {
-                GameObject newEnemyMonsterGo = GameObject.Instantiate(cellPrefab) as GameObject;
+                GameObject newEnemyMonsterGo = GameObject.Instantiate(cellPrefab);
                 newEnemyMonsterGo.transform.parent = EnemyPetsLayout.transform;
                 newEnemyMonsterGo.transform.localScale = new Vector3(1, 1, 1);
                 newEnemyMonsterGo.transform.localPosition = Vector3.zero;

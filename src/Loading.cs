@@ -130,7 +130,7 @@ public class Loading : MonoBehaviour
     {
         this.ProgressText.text = progress.ToString() + "%";
         // Passes the percentage straight through, which assumes the slider's maximum is 100.
-        this.LoadingBar.value = (float)progress;
+        this.LoadingBar.value = progress;
     }
 
     private void SetLabel(int value)
@@ -182,7 +182,7 @@ public class Loading : MonoBehaviour
         copy.transform.parent = PetParentTrans;
         Vector3 scale = copy.transform.localScale;
         // Placed at z = -200 so the model sits in front of the panel.
-        copy.transform.localPosition = new Vector3(0, 0, -200f); ;
+        copy.transform.localPosition = new Vector3(0, 0, -200f);
         if (copy.name.Contains("Motres"))
         {
             // This model gets a fixed scale instead of 7× its prefab scale.

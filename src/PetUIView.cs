@@ -189,7 +189,7 @@ public class PetUIView : BaseUI
         obj.transform.localScale *= 5.5f;
         obj.transform.localEulerAngles = new Vector3(0, 215, 0);
 
-        DragRotateObject comDrag = obj.AddComponent<DragRotateObject>();
+        obj.AddComponent<DragRotateObject>();
 
         PetKindEnum kind = GetPetKind(CurMonster.mid);
         UtilLayerTags.SetLayer(obj.transform, "UI");

@@ -53,7 +53,7 @@ public class ShopScrollViewExtend : MonoBehaviour {
 
     void UpdateSubGridPosition(Transform trans)
     {
-        RectTransform rect = trans.transform.GetComponent<RectTransform>();
+        RectTransform rect = trans.GetComponent<RectTransform>();
         // Offsets each sub-grid under a title image of aspect 10.8 at 90%, e.g. 1080 / 10.8 * 0.9
         // = 90.
         float newY = -(Global.ScreenWidth / _titleImgAspect) * 0.9f;

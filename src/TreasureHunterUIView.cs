@@ -89,7 +89,7 @@ public class TreasureHunterUIView : BaseUI
         // names.
         _partComp.InitNumber(BoxesData.number);
 
-        leftArrow = transform.Find(("Left")).gameObject;
+        leftArrow = transform.Find("Left").gameObject;
         rightArrow = transform.Find("Right").gameObject;
         upArrow = transform.Find("Up").gameObject;
         downArrow = transform.Find("Down").gameObject;

@@ -13,8 +13,7 @@ public class WorldEventHandler : MonoBehaviour {
 
     void Update()
     {
-        int touchCount = 0;
-        touchCount = Input.touchCount;
+        int touchCount = Input.touchCount;
         // Only a single finger's completed single tap counts; multi-touch gestures and double taps
         // are ignored.
         if (touchCount == 1)

@@ -660,7 +660,7 @@ namespace Beltera
                             FightResult result = new FightResult();
                             // A winner value of 0 means the player won. Any other value counts as
                             // a loss.
-                            result.isWin = winner == 0 ? true : false;
+                            result.isWin = winner == 0;
                             result.turns = turns;
 
                             GameManger.Instance.OnUserFightRecive(result);
@@ -1094,7 +1094,7 @@ namespace Beltera
                             }
 
                             FightResult result = new FightResult();
-                            result.isWin = winner == 0 ? true : false;
+                            result.isWin = winner == 0;
                             result.prize_exp = prize_exp;
                             result.prize_cups = prize_cups;
                             result.prize_expbooks = prize_expbooks;
@@ -1851,8 +1851,7 @@ namespace Beltera
                                         // with 5 monsters shows 3.
                                         if (k <= 3)
                                         {
-                                            RankingPetUnit petunit;
-                                            petunit = new RankingPetUnit();
+                                            RankingPetUnit petunit = new RankingPetUnit();
                                             petunit.id = subnode["monid"].AsInt;
                                             petunit.name = subnode["name"];
                                             petunit.level = subnode["level"].AsInt;
