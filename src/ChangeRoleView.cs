@@ -32,8 +32,8 @@ public class ChangeRoleView : MonoBehaviour
         float cellSizeRatio = 1.2f;
         float finalHeight = minCellSize * cellSizeRatio;
         Grid.cellSize = new Vector2(minCellSize, finalHeight);
-        // Must match the loop count below; 22 roles fill 7 full rows plus one partial row, so 8
-        // rows of (height + 10) set the scroll height.
+        // 22 roles fill 7 full rows plus one partial row, so 8 rows of (height + 10) set the scroll
+        // height.
         int rolesCount = 22;
         int notDivisible = rolesCount % 3 == 0 ? 0 : 1;
         float finalScrollRectContentHeight = (rolesCount / 3 + notDivisible)*(finalHeight+10);
@@ -41,7 +41,7 @@ public class ChangeRoleView : MonoBehaviour
 
         GameObject roleItemPrefab = Resources.Load<GameObject>("Prefabs/Role/Item");
         // Init the roleScorllView childs
-        for (int i = 0; i < 22; ++i)
+        for (int i = 0; i < rolesCount; ++i)
         {
             GameObject roleitem = GameObject.Instantiate(roleItemPrefab);
             roleitem.transform.parent = RolesScrollRect.content;

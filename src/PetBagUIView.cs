@@ -44,7 +44,7 @@ public class PetBagUIView : BaseUI
         };
 
         // Assumes PetTeam has at least three slots; -1 in a team id means the slot is empty.
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < teamIds.Length; i++)
         {
             PetBagCell cell = PetTeam[i].GetComponent<PetBagCell>();
             // InitTeam runs once from Start, so each slot, an empty one too, gets exactly one click
@@ -225,7 +225,7 @@ public class PetBagUIView : BaseUI
             player.mon3
         };
 
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < teamIds.Length; i++)
         {
             if (teamIds[i] == -1)
             {
