@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using XHFrameWork;
 using Xunit;
 
-/// <summary>Jobs 15 (character screen) and 16 (rename prompt), and their rules.</summary>
+/// <summary>The character screen and the rename prompt, and their rules.</summary>
 public class CharacterTests : GameTest
 {
     public CharacterTests(ServerFixture server) : base(server) { }

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using XHFrameWork;
 using Xunit;
 
-/// <summary>Job 23: the small components.</summary>
+/// <summary>The small components.</summary>
 public class ComponentTests : GameTest
 {
     public ComponentTests(ServerFixture server) : base(server) { }

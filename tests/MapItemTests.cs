@@ -5,7 +5,7 @@ using UnityEngine;
 using XHFrameWork;
 using Xunit;
 
-/// <summary>Jobs 17 (lure), 18 (boots) and 22 (avatar).</summary>
+/// <summary>The lure, the boots and the avatar.</summary>
 public class MapItemTests : GameTest
 {
     public MapItemTests(ServerFixture server) : base(server) { }

@@ -4,7 +4,7 @@ using UnityEngine;
 using XHFrameWork;
 using Xunit;
 
-/// <summary>Jobs 19 (rankings), 20 (warning boxes) and 21 (help book), and their rules.</summary>
+/// <summary>Rankings, warning boxes and the help book, and their rules.</summary>
 public class ScreenTests : GameTest
 {
     public ScreenTests(ServerFixture server) : base(server) { }
